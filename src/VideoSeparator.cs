@@ -10,8 +10,9 @@ using System.Text.RegularExpressions;
 /// </summary>
 public class VideoSeparator
 {
-    // Pattern for detecting TV/anime episodes
-    private readonly Regex episodePattern = new Regex(@"E\d{1,3}", RegexOptions.IgnoreCase);
+    // Pattern for detecting TV/anime episodes: an "E" that follows no letter, with one to three
+    // digits that end there, so a year or a word such as "Alone2019" or "Se7en" is no episode
+    private readonly Regex episodePattern = new Regex(@"(?<!\p{L})E\d{1,3}(?!\d)", RegexOptions.IgnoreCase);
 
     /// <summary>
     /// Processes a list of video files and separates them into Series and Movies in parallel.
@@ -50,8 +51,8 @@ public class VideoSeparator
                     }
                     else if (episodePattern.IsMatch(fileNameWithoutExt))
                     {
-                        // Any "E" followed by digits counts, anywhere in the name, e.g. "S01E05"
-                        // but also "Movie2E1".
+                        // Such an "E" counts anywhere in the name, e.g. "S01E05", "Show.E05" but
+                        // also "Movie2E1".
                         seriesBag.Add(file);
                     }
                     else

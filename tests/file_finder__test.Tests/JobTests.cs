@@ -89,11 +89,11 @@ namespace file_finder__test.Tests
             var separator = new VideoSeparator();
 
             var (series, movies) = await separator.SeparateVideosAsync(
-                new List<string> { "v/Show.S01E05.mkv", "v/Heat.mp4" });
+                new List<string> { "v/Show.S01E05.mkv", "v/Heat.mp4", "v/Alone2019.mp4", "v/Se7en.mkv" });
             var (noSeries, noMovies) = await separator.SeparateVideosAsync(new List<string>());
 
             Assert.Equal(new[] { "v/Show.S01E05.mkv" }, series);
-            Assert.Equal(new[] { "v/Heat.mp4" }, movies);
+            Assert.Equal(new[] { "v/Alone2019.mp4", "v/Heat.mp4", "v/Se7en.mkv" }, movies.OrderBy(f => f));
             Assert.Empty(noSeries);
             Assert.Empty(noMovies);
         }
