@@ -21,9 +21,9 @@ namespace file_finder__test
             // Each drive root is listed with a colon added after it.
             Console.WriteLine($"Found {drives.Count} drives. press matchig key to continue.");
 
-            foreach(string file in drives)
+            foreach(string drive in drives)
             {
-                Console.WriteLine($"{file}:");
+                Console.WriteLine($"{drive}:");
             }
             #endregion
             #region Scanning drives
