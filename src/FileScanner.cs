@@ -45,7 +45,7 @@ public class FileScanner
             string root = drive.RootDirectory.FullName;
             drives.Add(root);
         }
-        return drives.ToList();
+        return drives;
     }
 
     /// <summary>
